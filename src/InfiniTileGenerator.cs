@@ -11,7 +11,7 @@ using Debug = UnityEngine.Debug;
 public class InfiniTileGenerator : MonoBehaviour
 {
 	[HideInInspector][SerializeField]
-	public List<TGLevel> levels; // additional levels can be added
+	public List<TGLevel> levels = new List<TGLevel>(); // additional levels can be added
 	
 	[SerializeField][HideInInspector]
 	public int activeLevel;
@@ -222,9 +222,9 @@ public class InfiniTileGenerator : MonoBehaviour
             int z = Mathf.RoundToInt(zTemp);
 
             string cor = levels[levelNr].unsortedGenerated[i].transform.name;
-            // A name with no 'd' gives -1, not 0, and then reaches Substring(0) and Parse.
+            // A name with no 'd' gives -1 and, like one starting with 'd', is passed over.
             int idx = cor.LastIndexOf("d");
-            if (idx != 0)
+            if (idx > 0)
             {
 
                 cor = cor.Substring(idx + 1);
@@ -393,7 +393,7 @@ public class InfiniTileGenerator : MonoBehaviour
         for (int x = 0; x < levels[levelNr].sortedTiles.GetLength(0); x++) {
             for (int z = 0; z < levels[levelNr].sortedTiles.GetLength(1); z++) {
 
-                if(x+offX<0 || z+offZ<0 || x>oldSortedTiles.GetLength(0)-1+mnY || z>oldSortedTiles.GetLength(1)-1+mnX) {
+                if(x+offX<0 || z+offZ<0 || x+offX>oldSortedTiles.GetLength(0)-1 || z+offZ>oldSortedTiles.GetLength(1)-1) {
                    continue;}
                  if (oldSortedTiles[x+offX, z+offZ] != null) if (oldSortedTiles[x+offX, z+offZ].tile != null)
                         {
@@ -611,7 +611,7 @@ public class InfiniTileGenerator : MonoBehaviour
 
         }
 		levels[activeLevel].brushSetList[x].isActive = !levels[activeLevel].brushSetList[x].isActive;
-        if (levels[activeLevel].brushSetList[x].isActive == true) activeBrushSet = x;
+        if (levels[activeLevel].brushSetList[x].isActive == true) activeBrushSet = levels[activeLevel].activeBrushSet = x;
         else activeBrushSet = 900; // nothing
         for (int i = 0; i < levels[activeLevel].brushSetList.Count; i++) if (i != x) levels[activeLevel].brushSetList[i].isActive = false;
 

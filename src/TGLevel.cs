@@ -11,7 +11,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 	public float lvlHeight							= 1;
 	public float absoluteLvlHeight;
 
-	public List<GameObject> unsortedTiles;				// a list of the unsorted tiles
+	public List<GameObject> unsortedTiles				= new List<GameObject>();	// a list of the unsorted tiles
 	public List<GameObject> unsortedGenerated;
 	
 	public GameObject unsortedContainer;				// contains everything unsorted for this level
@@ -456,6 +456,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 
 	}
 	public virtual void changeActiveTile  (   int  x ,    int  y  ,    TGLevel z ){
+		z.activeTile = y;
 	}
 	public virtual void CheckModules (){
 		var i = true;
@@ -497,6 +498,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 			// with brushSetList.
 			for (var i=0; i<wallsSetList.Count; i++) {
 				var newSpecialsSet = new specials();
+				newSpecialsSet.sPlist = new List<bool>();
 				wallsSetList[i].specialsList.Add(newSpecialsSet);
 			}
 			
@@ -974,9 +976,10 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 													if (checkDistance < (z.tileSize) + (0.1f * z.tileSize)) {
 													GameObject.DestroyImmediate(z.sortedTiles[(xx + cornerCheck[d,mX]),(zz + cornerCheck[d,nZ])].corners4[dirSign[j]].walls[l]);
 													
-													// Removing while looping forward over cLength shifts
-													// the later walls down by one index.
+													// Removing shifts the later walls down by one index,
+													// so the loop goes on with slot l and a shorter list.
 													z.sortedTiles[(xx + cornerCheck[d,mX]),(zz + cornerCheck[d,nZ])].corners4[dirSign[j]].walls.RemoveAt(l);
+													l--; cLength--;
 													}
 												}
 											}
@@ -1107,7 +1110,30 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 
 		if(count == "IIIIIIII")
 			return;
-		
+
+		// The key is the tile's own "set,tile" text followed by the neighbours' key.
+		var own = z.sortedTiles[pX ,pZ].tile;
+		count = own.transform.name.Substring(0, own.transform.name.LastIndexOf(":")) + count;
+		if(procTexDictionaryCheck(count, z)){
+			own.renderer.sharedMaterial = procTexDictionaryGet(count, z, own.renderer.sharedMaterial);
+			return;
+		}
+
+		// The merged texture starts as a copy of the tile's own.
+		var ownTex = own.renderer.sharedMaterial.mainTexture as Texture2D;
+		var merged = new Texture2D(ownTex.width, ownTex.height);
+		merged.SetPixels(ownTex.GetPixels());
+		merged.Apply(false);
+		merged = generateTexture(own.renderer.sharedMaterial, tM, t, z, merged);
+		if(merged == null)
+			return; // the tile's material is a merged one already
+
+		var mat = new Material(own.renderer.sharedMaterial);
+		mat.name = count;
+		mat.mainTexture = merged;
+		z.poceduralTextures.Add(mat);
+		z.procTexDictionary.Add(count, mat);
+		own.renderer.sharedMaterial = mat;
 	}
 
 	/// <summary>
@@ -1155,6 +1181,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 				tC = true;
 				break;
 			}
+		}
 			
 			for (var l=0; l<t2.Length; l++) {
 				if(t2[l] != null && !tC){
@@ -1185,7 +1212,6 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 					}
 				}
 			}
-		}
 
 		return textureToChange;
 	}

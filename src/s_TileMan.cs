@@ -58,7 +58,7 @@ public class Corners {
 
 [System.Serializable]
 public class SHModules {
-	public Sh_modTexMerge mod1;
+	public Sh_modTexMerge mod1 = new Sh_modTexMerge();
 }
 
 [System.Serializable]
