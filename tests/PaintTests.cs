@@ -119,17 +119,19 @@ public class PaintTests
 		Scene.Paint(g, 0, 0);
 		level.changeActiveTile(0, 0, level);
 		Scene.Paint(g, 1, 0);
+		Scene.Paint(g, 2, 0);
 		List<Transform> old = Scene.Children(level.unsortedContainer);
 		List<Transform> oldWalls = Scene.Children(level.generatedContainer);
 		old[1].name = "7,0:Tile"; // a set that is gone
+		old[2].name = "0,9:Tile"; // a tile that is gone
 
 		level.regenerateLevel(level, g.gameObject);
 
 		Assert.All(old, t => Assert.False(t.gameObject));
 		Assert.All(oldWalls, t => Assert.False(t.gameObject));
-		Assert.Equal(new[] { "0,1:Tile", "0,0:Tile" }, new[] { level.sortedTiles[0, 0].tile.name, level.sortedTiles[1, 0].tile.name });
+		Assert.Equal(new[] { "0,1:Tile", "0,0:Tile", "0,0:Tile" }, level.sortedTiles.Cast<SortedTile>().Select(s => s.tile.name));
 		Assert.Equal("sand", level.sortedTiles[0, 0].tile.renderer.sharedMaterial.name);
-		Assert.Equal(2, Scene.Children(level.unsortedContainer).Count);
+		Assert.Equal(3, Scene.Children(level.unsortedContainer).Count);
 		Assert.NotEmpty(Scene.Children(level.generatedContainer));
 	}
 
