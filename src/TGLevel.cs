@@ -1247,9 +1247,6 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 		// bands. A smaller texture makes GetPixels throw.
 		var allCols = t.GetPixels();
 
-		// prefill with original, make sure it matches pixel count
-		textureToChange.SetPixels(allCols);
-		
 		
 		// DEPENDING ON THE TILE PLACEMENT, YOU APPLY THE DIFFRENT PROCESSING!
 		switch(nr) {
@@ -1340,7 +1337,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 			
 		case 4:
 			
-			colorT = t.GetPixels(0,384,128,128,0); // TOP
+			colorT = t.GetPixels(384,0,128,128,0); // TOP
 			colorF = t2.GetPixels(0,384,128,128,0); // FLAT
 			colorA = t3.GetPixels(384,0,128,128,0); // ALPHA
 			

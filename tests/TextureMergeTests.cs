@@ -82,4 +82,44 @@ public class TextureMergeTests
 		Assert.Contains("No alpha texture.Aborting merge.", log);
 		foreach (Color c in ((Texture2D)level.sortedTiles[1, 0].tile.renderer.sharedMaterial.mainTexture).GetPixels()) AssertPixel(Grass, c);
 	}
+
+	[Fact]
+	public void EveryNeighbourKeepsItsBandAndEachBandStartsFromTheTilesOwnCorner()
+	{
+		Color black = new Color(0, 0, 0, 1), white = new Color(1, 1, 1, 1), red = new Color(1, 0, 0, 1), green = new Color(0, 1, 0, 1);
+		var alpha = Scene.Texture(new Color(0, 0, 0, 0.5f));
+
+		// a white tile between two black ones: the west band (rows 384-511) and the east band (rows 0-127) both blend
+		InfiniTileGenerator g = Scene.Make();
+		TGLevel level = g.levels[0];
+		level.changeBrushSetContents(0, 0, Scene.Prefab("black", Scene.Texture(black)));
+		level.changeBrushSetContents(0, 1, Scene.Prefab("white", Scene.Texture(white)));
+		level.changeActiveBrushSet(0, 0, g);
+		Scene.Paint(g, 0, 0);
+		Scene.Paint(g, 2, 0);
+		level.changeActiveTile(0, 1, level);
+		Scene.Paint(g, 1, 0);
+		level.basicTextureMerge(1, 0, level, alpha);
+		Color[] merged = ((Texture2D)level.sortedTiles[1, 0].tile.renderer.sharedMaterial.mainTexture).GetPixels();
+		AssertPixel(new Color(0.5f, 0.5f, 0.5f, 1), merged[60 * 512 + 256]);
+		AssertPixel(new Color(0.5f, 0.5f, 0.5f, 1), merged[450 * 512 + 256]);
+		AssertPixel(white, merged[256 * 512 + 256]);
+
+		// a tile with a black neighbour to its north-east: the block at (384,0) blends the tile's own red corner there
+		var own = new Texture2D(512, 512);
+		var px = new Color[512 * 512];
+		for (int i = 0; i < px.Length; i++) px[i] = i % 512 >= 384 && i / 512 < 128 ? red : i % 512 < 128 && i / 512 >= 384 ? green : white;
+		own.SetPixels(px);
+		g = Scene.Make();
+		level = g.levels[0];
+		level.changeBrushSetContents(0, 0, Scene.Prefab("corners", own));
+		level.changeBrushSetContents(0, 1, Scene.Prefab("black", Scene.Texture(black)));
+		level.changeActiveBrushSet(0, 0, g);
+		Scene.Paint(g, 0, 0);
+		level.changeActiveTile(0, 1, level);
+		Scene.Paint(g, 1, 1);
+		level.basicTextureMerge(0, 0, level, alpha);
+		merged = ((Texture2D)level.sortedTiles[0, 0].tile.renderer.sharedMaterial.mainTexture).GetPixels();
+		AssertPixel(new Color(0.5f, 0, 0, 1), merged[60 * 512 + 450]);
+	}
 }
