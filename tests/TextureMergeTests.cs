@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -5,19 +6,24 @@ public class TextureMergeTests
 {
 	static readonly Color Grass = new Color(0.2f, 0.7f, 0.2f, 1), Sand = new Color(0.9f, 0.8f, 0.5f, 1);
 
-	// grass (tile 0) painted at each given cell, sand (tile 1) at (0,0) first when asked
-	static InfiniTileGenerator Paint(bool sand, params int[] grassX)
+	// tile 0 painted at each (x,z) pair of first, then tile 1 at each pair of second
+	static TGLevel Paint(Texture2D tile0, Texture2D tile1, int[] first, int[] second)
 	{
 		InfiniTileGenerator g = Scene.Make();
 		TGLevel level = g.levels[0];
-		level.changeBrushSetContents(0, 0, Scene.Prefab("grass", Scene.Texture(Grass)));
-		level.changeBrushSetContents(0, 1, Scene.Prefab("sand", Scene.Texture(Sand)));
+		level.changeBrushSetContents(0, 0, Scene.Prefab("tile 0", tile0));
+		level.changeBrushSetContents(0, 1, Scene.Prefab("tile 1", tile1));
 		level.changeActiveBrushSet(0, 0, g);
+		for (int i = 0; i < first.Length; i += 2) Scene.Paint(g, first[i], first[i + 1]);
 		level.changeActiveTile(0, 1, level);
-		if (sand) Scene.Paint(g, 0, 0);
-		level.changeActiveTile(0, 0, level);
-		foreach (int x in grassX) Scene.Paint(g, x, 0);
-		return g;
+		for (int i = 0; i < second.Length; i += 2) Scene.Paint(g, second[i], second[i + 1]);
+		return level;
+	}
+
+	// grass (tile 0) painted at each given cell of row 0, sand (tile 1) at (0,0) when asked
+	static TGLevel Paint(bool sand, params int[] grassX)
+	{
+		return Paint(Scene.Texture(Grass), Scene.Texture(Sand), grassX.SelectMany(x => new[] { x, 0 }).ToArray(), sand ? new[] { 0, 0 } : new int[0]);
 	}
 
 	static Texture2D Alpha()
@@ -39,8 +45,7 @@ public class TextureMergeTests
 	[Fact]
 	public void ATileIsBlendedTowardItsNeighbourByTheAlphaMask()
 	{
-		InfiniTileGenerator g = Paint(true, 1);
-		TGLevel level = g.levels[0];
+		TGLevel level = Paint(true, 1);
 		GameObject grass = level.sortedTiles[1, 0].tile;
 		Material before = grass.renderer.sharedMaterial;
 
@@ -66,8 +71,7 @@ public class TextureMergeTests
 	[Fact]
 	public void ATileWithNoNeighbourKeepsItsMaterial()
 	{
-		InfiniTileGenerator g = Paint(false, 0);
-		TGLevel level = g.levels[0];
+		TGLevel level = Paint(false, 0);
 		Material before = level.sortedTiles[0, 0].tile.renderer.sharedMaterial;
 		level.basicTextureMerge(0, 0, level, Alpha());
 		Assert.Same(before, level.sortedTiles[0, 0].tile.renderer.sharedMaterial);
@@ -76,8 +80,7 @@ public class TextureMergeTests
 	[Fact]
 	public void AMergeWithNoAlphaTextureLeavesTheTileLookingAsItWas()
 	{
-		InfiniTileGenerator g = Paint(true, 1);
-		TGLevel level = g.levels[0];
+		TGLevel level = Paint(true, 1);
 		string log = Scene.Log(() => level.basicTextureMerge(1, 0, level, null));
 		Assert.Contains("No alpha texture.Aborting merge.", log);
 		foreach (Color c in ((Texture2D)level.sortedTiles[1, 0].tile.renderer.sharedMaterial.mainTexture).GetPixels()) AssertPixel(Grass, c);
@@ -90,15 +93,7 @@ public class TextureMergeTests
 		var alpha = Scene.Texture(new Color(0, 0, 0, 0.5f));
 
 		// a white tile between two black ones: the west band (rows 384-511) and the east band (rows 0-127) both blend
-		InfiniTileGenerator g = Scene.Make();
-		TGLevel level = g.levels[0];
-		level.changeBrushSetContents(0, 0, Scene.Prefab("black", Scene.Texture(black)));
-		level.changeBrushSetContents(0, 1, Scene.Prefab("white", Scene.Texture(white)));
-		level.changeActiveBrushSet(0, 0, g);
-		Scene.Paint(g, 0, 0);
-		Scene.Paint(g, 2, 0);
-		level.changeActiveTile(0, 1, level);
-		Scene.Paint(g, 1, 0);
+		TGLevel level = Paint(Scene.Texture(black), Scene.Texture(white), new[] { 0, 0, 2, 0 }, new[] { 1, 0 });
 		level.basicTextureMerge(1, 0, level, alpha);
 		Color[] merged = ((Texture2D)level.sortedTiles[1, 0].tile.renderer.sharedMaterial.mainTexture).GetPixels();
 		AssertPixel(new Color(0.5f, 0.5f, 0.5f, 1), merged[60 * 512 + 256]);
@@ -110,14 +105,7 @@ public class TextureMergeTests
 		var px = new Color[512 * 512];
 		for (int i = 0; i < px.Length; i++) px[i] = i % 512 >= 384 && i / 512 < 128 ? red : i % 512 < 128 && i / 512 >= 384 ? green : white;
 		own.SetPixels(px);
-		g = Scene.Make();
-		level = g.levels[0];
-		level.changeBrushSetContents(0, 0, Scene.Prefab("corners", own));
-		level.changeBrushSetContents(0, 1, Scene.Prefab("black", Scene.Texture(black)));
-		level.changeActiveBrushSet(0, 0, g);
-		Scene.Paint(g, 0, 0);
-		level.changeActiveTile(0, 1, level);
-		Scene.Paint(g, 1, 1);
+		level = Paint(own, Scene.Texture(black), new[] { 0, 0 }, new[] { 1, 1 });
 		level.basicTextureMerge(0, 0, level, alpha);
 		merged = ((Texture2D)level.sortedTiles[0, 0].tile.renderer.sharedMaterial.mainTexture).GetPixels();
 		AssertPixel(new Color(0.5f, 0, 0, 1), merged[60 * 512 + 450]);
