@@ -222,13 +222,12 @@ public class InfiniTileGenerator : MonoBehaviour
             int z = Mathf.RoundToInt(zTemp);
 
             string cor = levels[levelNr].unsortedGenerated[i].transform.name;
-            // A name with no 'd' gives -1 and, like one starting with 'd', is passed over.
+            // A name with no 'd' gives -1 and, like one starting with 'd' or one with no number
+            // after its last 'd', is passed over.
             int idx = cor.LastIndexOf("d");
-            if (idx > 0)
+            int orientNr;
+            if (idx > 0 && int.TryParse(cor.Substring(idx + 1), out orientNr))
             {
-
-                cor = cor.Substring(idx + 1);
-                int orientNr = int.Parse(cor);
 
                 levels[levelNr].sortedTiles[x, z].corners4[orientNr].walls.Add(levels[levelNr].unsortedGenerated[i]);
 
@@ -499,8 +498,8 @@ public class InfiniTileGenerator : MonoBehaviour
             temp.transform.name = (levels[activeLevel].activeBrushSet.ToString() + ",") + tileNr.ToString() + ":Tile";
             if (levels[activeLevel].brushSetList[activeBrushSet].randomTileRot == true)
             {
-                // Random.Range with int bounds excludes 3, so only 0, 90 or 180 degrees occur.
-                int xRot = Random.Range(0, 3);
+                // Random.Range with int bounds excludes 4, so 0, 90, 180 or 270 degrees occur.
+                int xRot = Random.Range(0, 4);
                 temp.transform.Rotate(0, 90 * xRot, 0);
             }
 
@@ -559,9 +558,13 @@ public class InfiniTileGenerator : MonoBehaviour
                 for (int y = 0; y < levels[activeLevel].sortedTiles[(int)tx, (int)tz].corners4[x].walls.Count; y++) if (levels[activeLevel].sortedTiles[(int)tx, (int)tz].corners4[x] != null) DestroyImmediate(levels[activeLevel].sortedTiles[(int)tx, (int)tz].corners4[x].walls[y]);
             }
             
-            // Re-sorting may shift the grid origin, but the neighbour loop below still uses tx and
-            // tz from before.
+            // Re-sorting may shift the grid origin, so tx and tz are moved by the same number of
+            // cells before the neighbour loop below.
+            float oldSmallestX = levels[activeLevel].smallestSortedX;
+            float oldSmallestZ = levels[activeLevel].smallestSortedZ;
             ReGetTiles(activeLevel);
+            tx -= (levels[activeLevel].smallestSortedX - oldSmallestX) / levels[activeLevel].tileSize;
+            tz -= (levels[activeLevel].smallestSortedZ - oldSmallestZ) / levels[activeLevel].tileSize;
 
             // Only neighbours still in the grid and non-null are rebuilt. Each one is regenerated
             // with the brush and tile read from its name.
@@ -868,7 +871,7 @@ public class InfiniTileGenerator : MonoBehaviour
                         for (int bx = 0; bx < 2; bx++)
                         {
                             // skip if no connector wanted or its wall is missing
-                            if (whatWalls.tokenBag[bx] == 0 || levels[c].wallsSetList[boardSeed].tilesGOs[10 - whatWalls.tokenBag[bx]] == null) continue;
+                            if (whatWalls.tokenBag[bx] == 0 || levels[c].wallsSetList[boardSeed].tilesGOs[7 + whatWalls.tokenBag[bx]] == null) continue;
                             if (index4Tiles == 1)
                             {
                                 if (bx == 0)

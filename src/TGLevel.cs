@@ -149,7 +149,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 			if(z[l].unsortedContainer != null && z[l].unsortedContainer != null){
 				GameObject.DestroyImmediate(z[l].unsortedContainer); // remove the container with unsorted tiles
 			}
-			if(z[l].unsortedContainer != null && z[l].generatedContainer != null){
+			if(z[l].generatedContainer != null){
 				GameObject.DestroyImmediate(z[l].generatedContainer); // remove the container with generated tiles
 			}
 
@@ -377,6 +377,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 							}
 							// Tile names are read as "set,tile:...", so "2,5:Tile" gives set 2 and
 							// tile 5. Out-of-range values fall back to set 0 and tile 0.
+							noTile = false;
 							tempN = z.sortedTiles[i,j].tile.transform.name;
 							tempI =  int.Parse(tempN.Substring(0,tempN.LastIndexOf(",")) );
 							tempJ =  int.Parse(tempN.Substring(tempN.LastIndexOf(",")+1,(tempN.LastIndexOf(":") -(tempN.LastIndexOf(",")+1)) ) );
@@ -625,12 +626,9 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 					
 					for (var j=0; j < brushSetList[i].tilesGOs.Count ; j++) {
 										
-						if(brushSetList[i].tilesGOs[j] != null){
-							
-							var tempBool = true;
-							changeSpecials.sPlist.Add( tempBool);
+						var tempBool = true;
+						changeSpecials.sPlist.Add( tempBool);
 										
-						}
 					}
 					
 					
@@ -683,9 +681,9 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 			wallsSetList.RemoveAt(n);
 			
 			for (var i=0; i<wallsSetList.Count; i++) {
-				// The last entry is dropped from each remaining wall to keep the table square.
-				// This keeps the count right but does not remove the deleted wall's own column.
-				wallsSetList[i].conBools.RemoveAt((wallsSetList[i].conBools.Count-1));
+				// The deleted wall's own column is dropped from each remaining wall, so the table
+				// stays square.
+				wallsSetList[i].conBools.RemoveAt(n);
 			}
 			
 			
@@ -754,18 +752,18 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 			
 			var index = shuffleBags[i2].tokenBag.Count - 1;
 			
-			// An empty bag drops the last bag from the list, and index 0 skips the shuffle for it.
+			// An empty bag is dropped from the list, and index 0 skips the shuffle for it.
 			if(index < 0){
-				shuffleBags.RemoveAt(shuffleBags.Count - 1);
+				shuffleBags.RemoveAt(i2--);
 				index = 0;
 			}
 			
 			
 			
 			for (;index != 0 ; index--) {
-				// The int overload of Random.Range excludes the max, so tempI falls in 0..index-1
-				// and a slot is never swapped with itself.
-				var tempI = UnityEngine.Random.Range(0,index);
+				// The int overload of Random.Range excludes the max, so tempI falls in 0..index
+				// and a slot may keep its token.
+				var tempI = UnityEngine.Random.Range(0,index + 1);
 				
 				var tempSB = shuffleBags[i2].tokenBag[index];
 				shuffleBags[i2].tokenBag[index] = shuffleBags[i2].tokenBag[tempI];
@@ -801,7 +799,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 			shuffleBags[x].tokenBag = tempL;
 			// This uses the same in-place shuffle as populateShuffleBag.
 			for (var  index = (shuffleBags[x].tokenBag.Count - 1); index != 0 ; index--) {
-				var changeI = UnityEngine.Random.Range(0,index);
+				var changeI = UnityEngine.Random.Range(0,index + 1);
 				var tempS = shuffleBags[x].tokenBag[index];
 				shuffleBags[x].tokenBag[index] = shuffleBags[x].tokenBag[changeI];
 				shuffleBags[x].tokenBag[changeI] = tempS;

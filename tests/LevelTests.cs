@@ -43,9 +43,12 @@ public class LevelTests
 		Assert.Equal(4, g.levels.Count);
 
 		GameObject gone = g.levels[2].unsortedContainer;
+		g.RecolectGenereted(2);
+		GameObject generated = g.levels[2].generatedContainer;
 		tl.DeleteLevel(2, 1, g.levels, g);
 		Assert.Equal(new[] { -1, 0, 1 }, g.levels.Select(l => l.lvlNr));
 		Assert.False(gone);
+		Assert.False(generated);
 		Assert.Equal(3, Scene.Children(g.gameObject).Count);
 		Assert.Equal(2, g.activeLevel);
 		Assert.True(g.levels[2].isActive);

@@ -70,7 +70,11 @@ public class PaintTests
 		TGLevel level = g.levels[0];
 		level.createWall();
 		g.AddsWallSet(1, Scene.WallSlots());
-		foreach (BrushSetWall w in level.wallsSetList) for (int i = 0; i < w.conBools.Count; i++) w.conBools[i] = true;
+		foreach (BrushSetWall w in level.wallsSetList)
+		{
+			for (int i = 0; i < w.conBools.Count; i++) w.conBools[i] = true;
+			w.tilesGOs[8] = null; // the first connector slot is left empty
+		}
 		level.shuffleBags[0].tokenBag = Enumerable.Range(0, 400).Select(i => i % 2).ToList();
 
 		Scene.Paint(g, 1, 1);
@@ -80,7 +84,7 @@ public class PaintTests
 		Assert.Equal(3, Scene.Children(level.unsortedContainer).Count);
 		List<Transform> connectors = Scene.Children(level.generatedContainer).Where(t => t.name.StartsWith("connector:")).ToList();
 		Assert.NotEmpty(connectors);
-		Assert.All(connectors, c => Assert.StartsWith("wall slot", Scene.Children(c.gameObject).Single().gameObject.renderer.sharedMaterial.name));
+		Assert.All(connectors, c => Assert.Equal("wall slot 9", Scene.Children(c.gameObject).Single().gameObject.renderer.sharedMaterial.name));
 	}
 
 	[Fact]
@@ -93,19 +97,42 @@ public class PaintTests
 	}
 
 	[Fact]
+	public void ErasingTheLowestTileRebuildsTheSameWallsAsWhenTheGridOriginStays()
+	{
+		// a far tile painted first keeps the origin in place when (0,0) goes
+		InfiniTileGenerator pinned = Scene.Make("grass");
+		Scene.Paint(pinned, 3, -2);
+		InfiniTileGenerator moved = Scene.Make("grass");
+		foreach (InfiniTileGenerator g in new[] { pinned, moved })
+		{
+			for (int z = 0; z < 3; z++) Scene.Paint(g, 0, z);
+			Scene.Erase(g, 0, 0);
+		}
+		Assert.Equal(Walls(moved, 2), Walls(pinned, 2));
+	}
+
+	static List<string> Walls(InfiniTileGenerator g, float belowX)
+	{
+		return Scene.Children(g.levels[0].generatedContainer).Where(t => t.position.x < belowX)
+			.Select(t => t.position + " " + t.rotation * new Vector3(0, 0, 1) + " " + t.gameObject.renderer.sharedMaterial.name).OrderBy(n => n).ToList();
+	}
+
+	[Fact]
 	public void ErasingAfterAReloadRebuildsTheGridAndPassesOverUnknownObjects()
 	{
 		InfiniTileGenerator g = TwoNeighbours();
 		TGLevel level = g.levels[0];
 		var rock = new GameObject("Rock");
 		rock.transform.parent = level.generatedContainer.transform;
+		var shed = new GameObject("Shed");
+		shed.transform.parent = level.generatedContainer.transform;
 		level.sortedTiles = null;
 
 		string log = Scene.Log(() => Scene.Erase(g, 0, 0));
 		Assert.Contains("Some unknown objects are in the generated container.", log);
 		Assert.True(rock);
 		Assert.Contains("Rock", Names(level.generatedContainer));
-		rock.transform.parent = null;
+		rock.transform.parent = shed.transform.parent = null;
 		// the old walls of the tile left were found in the container and made anew
 		AssertLoneTileAt(level, 1, 0);
 	}

@@ -20,7 +20,9 @@ public class WallTests
 		Assert.Equal(new[] { 2, 0 }, w.specialsList.Select(s => s.sPlist.Count));
 		Assert.All(level.wallsSetList, x => Assert.Equal(3, x.conBools.Count));
 
+		level.wallsSetList[0].conBools[2] = true;
 		level.deleteWall(1);
+		Assert.Equal(new[] { false, true }, level.wallsSetList[0].conBools);
 		Assert.All(level.wallsSetList, x => Assert.Equal(2, x.conBools.Count));
 		Assert.Equal(20, level.shuffleBags.Single().tokenBag.Count);
 	}
@@ -60,7 +62,7 @@ public class WallTests
 		List<int> first = level.shuffleBags[0].tokenBag;
 		var ordered = Enumerable.Repeat(0, 10).Concat(Enumerable.Repeat(2, 10)).ToList();
 		Assert.Equal(ordered, first.OrderBy(t => t));
-		Assert.NotEqual(ordered, first); // the shuffle leaves no token in its place
+		Assert.NotEqual(ordered, first); // shuffled
 		Assert.Equal(Enumerable.Repeat(1, 20), level.shuffleBags[1].tokenBag);
 	}
 
