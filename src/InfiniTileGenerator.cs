@@ -377,12 +377,6 @@ public class InfiniTileGenerator : MonoBehaviour
              int offX=sortedOffsetX;
              int offZ=sortedOffsetZ;
 
-             int mnY=0;
-             int mnX=0;
-
-             if(sortedOffsetX < 0)mnY=sortedOffsetX *-1;
-             if(sortedOffsetZ < 0)mnX=sortedOffsetZ *-1;
-
              if(sortedOffsetX > 0)offX=0;
              if(sortedOffsetZ > 0)offZ=0;
 
