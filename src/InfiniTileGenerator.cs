@@ -88,45 +88,40 @@ public class InfiniTileGenerator : MonoBehaviour
 	/// zero level at index 1 and heights 3 and 4 at indices 1 and 2, index 3 gives 7 and index 0
 	/// gives -(height of 0).
 	/// </summary>
-	public float FindAbsoluteHeight(int actveLvlNr) {
+	public float FindAbsoluteHeight(int activeIndex) {
 		float fTemp=0f;
-  		int lvlOne=0; // level 0 - off course
+  		int zeroIndex=0; // level 0 - off course
   
   		// If several elements have lvlNr 0, the last one found wins.
   		for (int x=0;x<levels.Count;x++) if(levels[x].lvlNr==0) {
-  			lvlOne=x; // find level element used as level 0
-  			Debug.Log("FINDING ABSOLUTE HEIGHT:::: level '0' is at:"+x+" and active is at:"+actveLvlNr);
+  			zeroIndex=x; // find level element used as level 0
+  			Debug.Log("FINDING ABSOLUTE HEIGHT:::: level '0' is at:"+x+" and active is at:"+activeIndex);
   		}
 
 
   		int firstEl=0;
   		int lastEl=0; 
 
-  		int t=0; // on which level you stand
+  		if(activeIndex >zeroIndex){ // active level number is higher then zero level
 
-  		// actveLvlNr is compared as a list index, not as a lvlNr.
-  		if(actveLvlNr >lvlOne){ // active level number is higher then zero level
-
-  			firstEl = lvlOne;
-  			lastEl = actveLvlNr;
+  			firstEl = zeroIndex;
+  			lastEl = activeIndex;
 	  
 
 			for(int f=firstEl;f<lastEl;f++){
 				fTemp+=levels[f].lvlHeight;
-				t++;
-				Debug.Log("Dodaje height levelu:"+levels[f].lvlNr+":"+levels[f].lvlHeight+" do elementu"+actveLvlNr+" listy");
+				Debug.Log("Dodaje height levelu:"+levels[f].lvlNr+":"+levels[f].lvlHeight+" do elementu"+activeIndex+" listy");
 			}
-	  	} else if(actveLvlNr < lvlOne){
-	  		firstEl = actveLvlNr;
-  			lastEl = lvlOne;
+	  	} else if(activeIndex < zeroIndex){
+	  		firstEl = activeIndex;
+  			lastEl = zeroIndex;
 
   			for(int f=firstEl;f<lastEl;f++){
   				fTemp-=levels[f].lvlHeight;
-				t++;
 				Debug.Log("Dodaje height levelu:"+levels[f].lvlNr);
 			}
 
-	  	} else if(actveLvlNr==lvlOne){
+	  	} else if(activeIndex==zeroIndex){
 	  		Debug.Log("This level is level 0");
 	  		return 0;
 	  	}
@@ -138,9 +133,7 @@ public class InfiniTileGenerator : MonoBehaviour
     /// lvlNr is the list index to store into. nameNr only labels the object.
     /// </summary>
     public void  MakeLVLContainer(int lvlNr,int nameNr){
-        string a = "TileContainerL:"+nameNr;
-
-        GameObject ct = new GameObject(a);
+        GameObject ct = new GameObject("TileContainerL:"+nameNr);
        
         ct.transform.position = transform.position;
         ct.transform.parent = transform;
