@@ -455,18 +455,18 @@ public class InfiniTileGenerator : MonoBehaviour
 
 
 
-        int xxx;
+        int cellX;
         // The cast to int truncates toward zero. A point left of the origin gives a negative cell,
         // which CheckSortedIfEmpty treats as empty, and it becomes the re-sort offset.
-        if(levels[activeLevel].smallestSortedX > placementPoint.x) xxx = (int)(placementPoint.x - levels[activeLevel].smallestSortedX) / levels[activeLevel].tileSize;
-        else xxx = (int)Mathf.Abs(placementPoint.x - levels[activeLevel].smallestSortedX) / levels[activeLevel].tileSize;
+        if(levels[activeLevel].smallestSortedX > placementPoint.x) cellX = (int)(placementPoint.x - levels[activeLevel].smallestSortedX) / levels[activeLevel].tileSize;
+        else cellX = (int)Mathf.Abs(placementPoint.x - levels[activeLevel].smallestSortedX) / levels[activeLevel].tileSize;
 
-        int zzz;
-        if(levels[activeLevel].smallestSortedZ > placementPoint.z) zzz = (int)(placementPoint.z - levels[activeLevel].smallestSortedZ) / levels[activeLevel].tileSize;
-        else zzz = (int)Mathf.Abs(placementPoint.z - levels[activeLevel].smallestSortedZ) / levels[activeLevel].tileSize;
+        int cellZ;
+        if(levels[activeLevel].smallestSortedZ > placementPoint.z) cellZ = (int)(placementPoint.z - levels[activeLevel].smallestSortedZ) / levels[activeLevel].tileSize;
+        else cellZ = (int)Mathf.Abs(placementPoint.z - levels[activeLevel].smallestSortedZ) / levels[activeLevel].tileSize;
 
         // check if not added
-        if (CheckSortedIfEmpty(xxx, zzz) == true) return;
+        if (CheckSortedIfEmpty(cellX, cellZ) == true) return;
         
         Vector3 placePos = transform.TransformPoint(placementPoint);
 
@@ -482,7 +482,7 @@ public class InfiniTileGenerator : MonoBehaviour
             temp.transform.parent = levels[activeLevel].unsortedContainer.transform;
             // The name format "brush,tile:Tile" is parsed back in DeleteATile to rebuild neighbour
             // walls with the same brush.
-            temp.transform.name = (levels[activeLevel].activeBrushSet.ToString() + ",") + tileNr.ToString() + ":Tile";
+            temp.transform.name = levels[activeLevel].activeBrushSet + "," + tileNr + ":Tile";
             if (levels[activeLevel].brushSetList[activeBrushSet].randomTileRot == true)
             {
                 // Random.Range with int bounds excludes 4, so 0, 90, 180 or 270 degrees occur.
@@ -492,8 +492,8 @@ public class InfiniTileGenerator : MonoBehaviour
 
             // Must be set before ReGetTiles, because FillSortedList reads these offsets to shift
             // old cells.
-            sortedOffsetX = xxx;
-            sortedOffsetZ = zzz;
+            sortedOffsetX = cellX;
+            sortedOffsetZ = cellZ;
             bool newOrNot = false;
             // A missing grid means the generated walls were never gathered, so they are collected
             // after the sort.
@@ -505,7 +505,7 @@ public class InfiniTileGenerator : MonoBehaviour
                 RecolectGenereted(activeLevel);
             }// if a new tile
             
-             GenerateTileBorders(xxx, zzz, false, levels[activeLevel].activeBrushSet, tileNr);
+             GenerateTileBorders(cellX, cellZ, false, levels[activeLevel].activeBrushSet, tileNr);
         }
        
         
@@ -517,7 +517,6 @@ public class InfiniTileGenerator : MonoBehaviour
     /// </summary>
     public void  DeleteATile(){
 
-        bool optionAlwaysTrue = true;
         float tx;
         float tz;
         if(levels[activeLevel].smallestSortedX >= placementPoint.x) tx = (placementPoint.x - levels[activeLevel].smallestSortedX) / levels[activeLevel].tileSize;
@@ -535,7 +534,7 @@ public class InfiniTileGenerator : MonoBehaviour
        
 
 
-        if ( CheckSortedIfEmpty((int)tx, (int)tz) == optionAlwaysTrue)
+        if ( CheckSortedIfEmpty((int)tx, (int)tz))
         {
             DestroyImmediate(levels[activeLevel].sortedTiles[(int)tx, (int)tz].tile);
 
@@ -560,17 +559,17 @@ public class InfiniTileGenerator : MonoBehaviour
                     if(tx + x3 < 0 || tz + y3 <0 || tx + x3 > levels[activeLevel].sortedTiles.GetLength(0)-1 || tz + y3 > levels[activeLevel].sortedTiles.GetLength(1)-1) continue; // if in sortedTiles
                     	Debug.Log("Deleting:TX("+tx+x3+") YZ("+tz+y3+") LE("+activeLevel+")");
                         if (levels[activeLevel].sortedTiles[(int)(tx + x3), (int)(tz + y3)] != null){
-                        	int zz;
-		                	int zzz1;
-		                    string names =  levels[activeLevel].sortedTiles[(int)(tx + x3), (int)(tz + y3)].tile.transform.name;
-		                    zz = int.Parse(names.Substring(0,names.LastIndexOf(",")));
-		                    zzz1 = int.Parse(names.Substring(names.LastIndexOf(",")+1,names.LastIndexOf(":")-(names.LastIndexOf(",")+1)));
+                        	int brushNr;
+		                	int tileNr;
+		                    string tileName =  levels[activeLevel].sortedTiles[(int)(tx + x3), (int)(tz + y3)].tile.transform.name;
+		                    brushNr = int.Parse(tileName.Substring(0,tileName.LastIndexOf(",")));
+		                    tileNr = int.Parse(tileName.Substring(tileName.LastIndexOf(",")+1,tileName.LastIndexOf(":")-(tileName.LastIndexOf(",")+1)));
 		                    
 		                     for (int x2 = 0; x2 < 4; x2++)
 		                    {
 		                        for (int y2 = 0; y2 < levels[activeLevel].sortedTiles[(int)(tx + x3), (int)(tz + y3)].corners4[x2].walls.Count; y2++) if (levels[activeLevel].sortedTiles[(int)(tx + x3), (int)(tz + y3)].corners4[x2] != null) DestroyImmediate(levels[activeLevel].sortedTiles[(int)(tx + x3), (int)(tz + y3)].corners4[x2].walls[y2]);
 		                    }
-                    	 	  GenerateTileBorders((int)(tx + x3), (int)(tz + y3),true,zz,zzz1);
+                    	 	  GenerateTileBorders((int)(tx + x3), (int)(tz + y3),true,brushNr,tileNr);
                         }
                 }
             }
