@@ -667,10 +667,9 @@ public class InfiniTileGenerator : MonoBehaviour
     }
 
     // the main algorithm
-    public void GenerateTileBorders(int posX, int posZ, bool withClean, int tx, int ty)
+    public void GenerateTileBorders(int posX, int posZ, bool withClean, int brushNr, int tileNr)
     {
-        bool toAddWalls;
-        toAddWalls = true;
+        bool toAddWalls = true;
 
         int c = activeLevel;
 
@@ -724,8 +723,8 @@ public class InfiniTileGenerator : MonoBehaviour
         int zModFi = 3;
         for (int i = 0; i < 4; i++)
         {
-            int tempX = orientX;
-            int tempY = orientZ;
+            int edgeX = orientX;
+            int edgeZ = orientZ;
 
             newVecX = (orientX) + (oldX);
             oldX = orientX;
@@ -738,8 +737,7 @@ public class InfiniTileGenerator : MonoBehaviour
             int index4Tiles = 0;
             // scLInc doubles each step (1, 2, 4), so each of the three neighbours owns one bit of
             // index4Tiles.
-            int scL = 1;
-            int scLInc = scL;
+            int scLInc = 1;
 
 
             int xRTemp = newVecX;
@@ -783,11 +781,11 @@ public class InfiniTileGenerator : MonoBehaviour
                 // The next cell to test is the current edge direction. The direction is then
                 // turned by 90 degrees, so sc 1 and sc 2 are the two edges next to this corner.
                 // For i = 0 these are (-1,0) and then (0,-1).
-                xRTemp = tempX;
-                zRTemp = tempY;
-                int tempo = tempX;
-                tempX = -tempY;
-                tempY = tempo;
+                xRTemp = edgeX;
+                zRTemp = edgeZ;
+                int tempo = edgeX;
+                edgeX = -edgeZ;
+                edgeZ = tempo;
 
 
             }
@@ -802,35 +800,32 @@ public class InfiniTileGenerator : MonoBehaviour
 
             if (levels[c].sortedTiles[posX, posZ] != null)
             {
-                float positX = levels[c].sortedTiles[posX, posZ].tile.transform.position.x ;
-                float positY = levels[c].sortedTiles[posX, posZ].tile.transform.position.y  ;
-                Vector3 wallPos = new Vector3(positX, positY, levels[c].sortedTiles[posX, posZ].tile.transform.position.z );
+                Vector3 wallPos = levels[c].sortedTiles[posX, posZ].tile.transform.position;
 
                 // Generating full size corner(s)
-                for (int caui = 0; caui < levels[activeLevel].shuffleBags.Count; caui++)
+                for (int bag = 0; bag < levels[activeLevel].shuffleBags.Count; bag++)
                 {
                     // The bag is refilled while it still holds one token, so the read of the last
                     // element below always has an entry.
-                    if (levels[activeLevel].shuffleBags[caui].tokenBag.Count <= 1) levels[activeLevel].repopulateOneBag(caui);
+                    if (levels[activeLevel].shuffleBags[bag].tokenBag.Count <= 1) levels[activeLevel].repopulateOneBag(bag);
 
                     // The last token picks the wall set. In every branch below it is removed, so
                     // each corner consumes exactly one token from each bag.
-                    int boardSeed = levels[activeLevel].shuffleBags[caui].tokenBag[levels[activeLevel].shuffleBags[caui].tokenBag.Count - 1];
+                    int wallSetNr = levels[activeLevel].shuffleBags[bag].tokenBag[levels[activeLevel].shuffleBags[bag].tokenBag.Count - 1];
 
                     // Check if in range && if Special on or off
-                    // this is for special walls generation/removal. witout spec tiles make  tx= -1
-                    // ty = special tile brush number
+                    // this is for special walls generation/removal. witout spec tiles make  brushNr= -1
 
-                    if(tx >= 0 && ty >= 0 && ty < levels[activeLevel].wallsSetList[boardSeed].specialsList[tx].sPlist.Count)
-                    if(levels[activeLevel].wallsSetList[boardSeed].specialsList[tx].sPlist[ty] == toAddWalls){
+                    if(brushNr >= 0 && tileNr >= 0 && tileNr < levels[activeLevel].wallsSetList[wallSetNr].specialsList[brushNr].sPlist.Count)
+                    if(levels[activeLevel].wallsSetList[wallSetNr].specialsList[brushNr].sPlist[tileNr] == toAddWalls){
 
                     // Slots 0..7 of a wall set hold the pieces for each index4Tiles value. Slots 8
                     // and above hold the connectors used below.
-                    if (levels[c].wallsSetList[boardSeed].tilesGOs[index4Tiles] != null)
+                    if (levels[c].wallsSetList[wallSetNr].tilesGOs[index4Tiles] != null)
                     {
-                        GameObject temp = (GameObject)Instantiate(levels[c].wallsSetList[boardSeed].tilesGOs[index4Tiles], wallPos, transform.rotation);
+                        GameObject temp = (GameObject)Instantiate(levels[c].wallsSetList[wallSetNr].tilesGOs[index4Tiles], wallPos, transform.rotation);
                          
-                        levels[activeLevel].shuffleBags[caui].tokenBag.RemoveAt(levels[activeLevel].shuffleBags[caui].tokenBag.Count - 1);
+                        levels[activeLevel].shuffleBags[bag].tokenBag.RemoveAt(levels[activeLevel].shuffleBags[bag].tokenBag.Count - 1);
                         temp.transform.parent = levels[c].generatedContainer.transform;
 
                         temp.transform.Rotate(Vector3.up * (i * 90));
@@ -839,17 +834,17 @@ public class InfiniTileGenerator : MonoBehaviour
                         // The name ends in ".d" plus the corner number. RecolectGenereted parses
                         // the digits after the last 'd' back into the corner index, so this format
                         // must stay in step with it.
-                        temp.transform.name = posX + "," + posZ + "ws" + boardSeed + ".d" + i;
+                        temp.transform.name = posX + "," + posZ + "ws" + wallSetNr + ".d" + i;
 
                         // build + shape
-                        intBag whatWalls =levels[c].checkForCorner(i, index4Tiles, boardSeed, posX , posZ,levels[c]);
+                        intBag whatWalls =levels[c].checkForCorner(i, index4Tiles, wallSetNr, posX , posZ,levels[c]);
 
                         float rX = 0f;
                         float rZ = 0f;
 
                         // Offsets are given in tile units. For example, with tileSize 2, -.5 and
                         // -1 become -1 and -2 world units.
-                        int angl = levels[activeLevel].tileSize;
+                        int tileSize = levels[activeLevel].tileSize;
 
                         // new to be rotated
                         int[] orientations = new int[2];
@@ -857,19 +852,19 @@ public class InfiniTileGenerator : MonoBehaviour
                         for (int bx = 0; bx < 2; bx++)
                         {
                             // skip if no connector wanted or its wall is missing
-                            if (whatWalls.tokenBag[bx] == 0 || levels[c].wallsSetList[boardSeed].tilesGOs[7 + whatWalls.tokenBag[bx]] == null) continue;
+                            if (whatWalls.tokenBag[bx] == 0 || levels[c].wallsSetList[wallSetNr].tilesGOs[7 + whatWalls.tokenBag[bx]] == null) continue;
                             if (index4Tiles == 1)
                             {
                                 if (bx == 0)
                                 {
-                                    rX = (-.5f) *angl;
-                                    rZ = (-1f)*angl;
+                                    rX = (-.5f) *tileSize;
+                                    rZ = (-1f)*tileSize;
                                     orientations[0] = -180;
                                 }
                                 if (bx == 1)
                                 {
-                                    rX = (-1f)*angl;
-                                    rZ = (-.5f) *angl;
+                                    rX = (-1f)*tileSize;
+                                    rZ = (-.5f) *tileSize;
                                     orientations[1] = -90;
 
                                 }
@@ -880,14 +875,14 @@ public class InfiniTileGenerator : MonoBehaviour
                             {// found a mid wall for multishape
                                 if (bx == 1)
                                 {
-                                    rX = (-1f)*angl;
-                                    rZ = (-.5f) * angl;
+                                    rX = (-1f)*tileSize;
+                                    rZ = (-.5f) * tileSize;
                                     orientations[1] = -90;
                                 }
                                 if(bx==0)
                                 {
-                                    rX = (-.5f) * angl;
-                                    rZ = (-1f)*angl;
+                                    rX = (-.5f) * tileSize;
+                                    rZ = (-1f)*tileSize;
                                     orientations[0] = -180;
                                 }
                             }
@@ -896,8 +891,8 @@ public class InfiniTileGenerator : MonoBehaviour
                             {
                                if(bx==0)
                                {
-                                    rX = (-1f)*angl;
-                                    rZ = (-0.5f)*angl;
+                                    rX = (-1f)*tileSize;
+                                    rZ = (-0.5f)*tileSize;
                                     orientations[0] = -90;
                                 }
 
@@ -908,8 +903,8 @@ public class InfiniTileGenerator : MonoBehaviour
                             {
                                 if(bx==0)
                                 {
-                                    rX = (-.5f) * angl;
-                                    rZ = (-1f)*angl;
+                                    rX = (-.5f) * tileSize;
+                                    rZ = (-1f)*tileSize;
                                     orientations[0] = -180;
                                 }
                                   
@@ -919,8 +914,8 @@ public class InfiniTileGenerator : MonoBehaviour
                             {
                                 if(bx==0)
                                 {
-                                    rX = (-.5f)*angl;
-                                    rZ = (-1f)*angl;
+                                    rX = (-.5f)*tileSize;
+                                    rZ = (-1f)*tileSize;
                                     orientations[0] = -180;
                                 }
                                
@@ -931,8 +926,8 @@ public class InfiniTileGenerator : MonoBehaviour
                             {
                                 if(bx==0)
                                 {
-                                    rX = (-1f)*angl;
-                                    rZ = (-.5f)*angl;
+                                    rX = (-1f)*tileSize;
+                                    rZ = (-.5f)*tileSize;
                                     orientations[0] = -90;
                                 }
                                 
@@ -953,7 +948,7 @@ public class InfiniTileGenerator : MonoBehaviour
                             wholder.transform.parent = levels[c].generatedContainer.transform;
                             
 
-                            GameObject temp2 = (GameObject)Instantiate(levels[c].wallsSetList[boardSeed].tilesGOs[7+whatWalls.tokenBag[bx]], furtherMod, transform.rotation);
+                            GameObject temp2 = (GameObject)Instantiate(levels[c].wallsSetList[wallSetNr].tilesGOs[7+whatWalls.tokenBag[bx]], furtherMod, transform.rotation);
                             // rotation
                             temp2.transform.Rotate(Vector3.up*orientations[bx]);
                             // The piece is first turned for its side, then swung about the tile
@@ -965,13 +960,13 @@ public class InfiniTileGenerator : MonoBehaviour
                             // The holder's name carries no parsable ".d" index for corner
                             // rebuilding beyond the final "d" suffix, which RecolectGenereted
                             // reads the same way.
-                            wholder.transform.name = "connector:t:" + bx+"pv:"+index4Tiles+","+boardSeed+".d"+i;
+                            wholder.transform.name = "connector:t:" + bx+"pv:"+index4Tiles+","+wallSetNr+".d"+i;
                         }
 
                     }// if not walls
-                    else levels[activeLevel].shuffleBags[caui].tokenBag.RemoveAt(levels[activeLevel].shuffleBags[caui].tokenBag.Count - 1);
+                    else levels[activeLevel].shuffleBags[bag].tokenBag.RemoveAt(levels[activeLevel].shuffleBags[bag].tokenBag.Count - 1);
                     }
-                    else levels[activeLevel].shuffleBags[caui].tokenBag.RemoveAt(levels[activeLevel].shuffleBags[caui].tokenBag.Count - 1);
+                    else levels[activeLevel].shuffleBags[bag].tokenBag.RemoveAt(levels[activeLevel].shuffleBags[bag].tokenBag.Count - 1);
 
                 }// choosing wall shuffle bag
 
