@@ -408,7 +408,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 
 							if(!noTile){
 
-								var instance1 =   (GameObject)GameObject.Instantiate((z.brushSetList[tempI].tilesGOs[tempJ] as GameObject) , z.sortedTiles[i,j].tile.transform.position , z.sortedTiles[i,j].tile.transform.rotation);
+								var instance1 =   (GameObject)GameObject.Instantiate(z.brushSetList[tempI].tilesGOs[tempJ] , z.sortedTiles[i,j].tile.transform.position , z.sortedTiles[i,j].tile.transform.rotation);
 								instance1.transform.parent = z.unsortedContainer.transform;
 								// The new tile gets a name in the same format, so it can be parsed
 								// again on the next regeneration.
@@ -518,8 +518,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 					brushSetList[x].tilesGOs.Add(g);
 					
 					for (var i=0; i<wallsSetList.Count; i++) {
-						var tempTrue = true;
-						wallsSetList[i].specialsList[x].sPlist.Insert(y,tempTrue);
+						wallsSetList[i].specialsList[x].sPlist.Insert(y,true);
 					}
 				}else {
 					brushSetList[x].tilesGOs.RemoveAt(y);
@@ -568,8 +567,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 						var gameObj = new GameObject[1];
 						brushSetList[x].tilesGOs.AddRange(gameObj);
 						for (var i4=0; i4<wallsSetList.Count; i4++) {
-							var tempTrue2 = true;
-							wallsSetList[i4].specialsList[x].sPlist.Insert(y,tempTrue2);
+							wallsSetList[i4].specialsList[x].sPlist.Insert(y,true);
 						}
 					}
 				}
@@ -626,8 +624,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 					
 					for (var j=0; j < brushSetList[i].tilesGOs.Count ; j++) {
 										
-						var tempBool = true;
-						changeSpecials.sPlist.Add( tempBool);
+						changeSpecials.sPlist.Add(true);
 										
 					}
 					
@@ -660,9 +657,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 
 				
 
-				var addTrue = new bool();
-				bool tempAddTrue = addTrue;
-				wallsSetList[i3].conBools.Add(tempAddTrue);
+				wallsSetList[i3].conBools.Add(false);
 				
 				
 			}
@@ -862,24 +857,23 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 		var x = 1;
 		var mX = new int();
 		var nZ = new int();
-		var ed1 = p;
-		if (ed1 == 1) { //Chceck north and left
+		if (p == 1) { //Chceck north and left
 			mX = 0;
 			nZ = 1;
 			x = 2;
-		} else if (ed1 == 2) { // chceck south and right
+		} else if (p == 2) { // chceck south and right
 			mX = 2;
 			nZ = 3;
-		} else if (ed1 == 3) { //check north and right
+		} else if (p == 3) { //check north and right
 			mX = 0;
 			nZ = 1;
-		} else if (ed1 == 4) {
+		} else if (p == 4) {
 			mX = 0;
 			nZ = 1;
-		} else if (ed1 == 5) {
+		} else if (p == 5) {
 			mX = 2;
 			nZ = 3;
-		} else if (ed1 == 6) {
+		} else if (p == 6) {
 			mX = 0;
 			nZ = 1;
 			x = 2;
@@ -945,17 +939,16 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 													
 													// Extended distance
 													var checkWPosition = default(Vector3);
-													var  eDist = d; 
-													if (eDist == 0) {
+													if (d == 0) {
 														checkPosition.x -= ((z.tileSize)/2f) ;
 														checkPosition.z -= ((z.tileSize)/2f) ;
-													} else if (eDist == 1) {
+													} else if (d == 1) {
 														checkPosition.x -= ((z.tileSize)/2f);
 														checkPosition.z += ((z.tileSize)/2f);
-													} else if (eDist == 2) {
+													} else if (d == 2) {
 														checkPosition.x += ((z.tileSize)/2f);
 														checkPosition.z += ((z.tileSize)/2f);
-													} else if (eDist == 3) {
+													} else if (d == 3) {
 														checkPosition.x += ((z.tileSize)/2f);
 														checkPosition.z -= ((z.tileSize)/2f);
 													}
@@ -1017,8 +1010,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 				// Increase the checking varibles to check the next direction
 				cornerCheck[d,mX] += sX;
 				cornerCheck[d,nZ] += sZ;
-				// The ToString and Parse round trip only copies sX before it is overwritten.
-				var temper                   = int.Parse(sX.ToString());
+				var temper = sX;
 				sX = sZ;
 				sZ = -temper;
 				
@@ -1084,7 +1076,6 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 
 
 				tM[i] = z.sortedTiles[dirX ,dirZ].tile.renderer.sharedMaterial;
-				var name = z.sortedTiles[pX ,pZ].tile.transform.name;
 
 
 			}
@@ -1204,7 +1195,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 					if(tempTexture != null){
 
 
-						textureToChange = algoTextures(l,(t.mainTexture as Texture2D),tempTexture,t3 as Texture2D, textureToChange);
+						textureToChange = algoTextures(l,(t.mainTexture as Texture2D),tempTexture,t3, textureToChange);
 						
 						dL = true;
 					}
