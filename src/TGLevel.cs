@@ -881,10 +881,10 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 			return obag;
 		}
 		
-		string bm = null;
-		var baba = new int();
+		string wallName = null;
+		var sIndex = new int();
 		var dotIndex = new int();
-		var tN = new int();
+		var wallNr = new int();
 		
 		var sX = 0;
 		var sZ = 1;
@@ -900,21 +900,21 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 					for (var s=0; s<cLength; s++) { // loop though all walls in corner i
 						if(z.sortedTiles[(xx + cornerCheck[d,mX]),(zz + cornerCheck[d,nZ])].corners4[dirSign[j]].walls[s] != null){
 						
-							bm = z.sortedTiles[(xx + cornerCheck[d,mX]),(zz + cornerCheck[d,nZ])].corners4[dirSign[j]].walls[s].transform.name;
+							wallName = z.sortedTiles[(xx + cornerCheck[d,mX]),(zz + cornerCheck[d,nZ])].corners4[dirSign[j]].walls[s].transform.name;
 
 							// The wall number is the text between the last "s" and the last "." in
-							// the wall name. If either is missing or sits at index 0, tN is -1 and
+							// the wall name. If either is missing or sits at index 0, wallNr is -1 and
 							// the wall never matches c.
-							baba = bm.LastIndexOf("s");
-							dotIndex = bm.LastIndexOf(".");
-							if(baba > 0 && dotIndex > 0){
-								bm = bm.Substring(baba + 1, dotIndex - (baba + 1));
-								tN = int.Parse(bm);
+							sIndex = wallName.LastIndexOf("s");
+							dotIndex = wallName.LastIndexOf(".");
+							if(sIndex > 0 && dotIndex > 0){
+								wallName = wallName.Substring(sIndex + 1, dotIndex - (sIndex + 1));
+								wallNr = int.Parse(wallName);
 							}else{
-								tN = -1;
+								wallNr = -1;
 							}
 							
-							if(tN == c){ // if found though out loop, then delete it
+							if(wallNr == c){ // if found though out loop, then delete it
 								s = cLength;
 								foundOne = true; // found the perfect one	
 									string assumeID = null;
@@ -981,7 +981,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 							// A different wall number opens a side: slot 0 for the first pass and
 							// slot 1 for the second. A false conBools entry between the two walls
 							// clears both slots again.
-							if ((tN != c) && tN >= 0  && !foundOne) {
+							if ((wallNr != c) && wallNr >= 0  && !foundOne) {
 								if (i == 0 && (p==6 || p==4 || p ==5)) {
 									obag.tokenBag[0] = 1; // open wall outside of tile
 								} else if (i==0) {
@@ -994,7 +994,7 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 									obag.tokenBag[1] = 1;	// open wall on the north side
 								}
 								
-								if (z.wallsSetList[c].conBools[tN] == false) {
+								if (z.wallsSetList[c].conBools[wallNr] == false) {
 									obag.tokenBag[0] = 0; //stops having to create the tile twice
 									obag.tokenBag[1] = 0;
 								}
