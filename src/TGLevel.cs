@@ -1059,8 +1059,8 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 		dirZ = (pZ) - 1;
 		var dirA = (0);
 		var dirB = (1);
-		var count = ("");
-		var tM = new Material[8];
+		var key = "";
+		var neighbourMaterials = new Material[8];
 
 		for (var i=0; i<8; i++) {
 
@@ -1068,19 +1068,19 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 			if(dirX >= 0 && dirZ >= 0 && dirX < z.sortedTiles.GetLength(0) && dirZ < z.sortedTiles.GetLength(1) && z.sortedTiles[dirX ,dirZ] != null){
 
 
-				var mr = z.sortedTiles[dirX ,dirZ].tile.transform.name;	
-				var nr = mr.LastIndexOf(":");
+				var neighbourName = z.sortedTiles[dirX ,dirZ].tile.transform.name;	
+				var nr = neighbourName.LastIndexOf(":");
 				// The tile name text before the last ":" is added to the key for each neighbour
 				// that exists.
-				count += mr.Substring(0, nr);
+				key += neighbourName.Substring(0, nr);
 
 
-				tM[i] = z.sortedTiles[dirX ,dirZ].tile.renderer.sharedMaterial;
+				neighbourMaterials[i] = z.sortedTiles[dirX ,dirZ].tile.renderer.sharedMaterial;
 
 
 			}
 			// One "I" is added per step, so "IIIIIIII" means no neighbour tile was found.
-			count += "I";
+			key += "I";
 
 
 			if((i%2) == 0 && i != 0){
@@ -1097,14 +1097,14 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 
 
 
-		if(count == "IIIIIIII")
+		if(key == "IIIIIIII")
 			return;
 
 		// The key is the tile's own "set,tile" text followed by the neighbours' key.
 		var own = z.sortedTiles[pX ,pZ].tile;
-		count = own.transform.name.Substring(0, own.transform.name.LastIndexOf(":")) + count;
-		if(procTexDictionaryCheck(count, z)){
-			own.renderer.sharedMaterial = procTexDictionaryGet(count, z, own.renderer.sharedMaterial);
+		key = own.transform.name.Substring(0, own.transform.name.LastIndexOf(":")) + key;
+		if(procTexDictionaryCheck(key, z)){
+			own.renderer.sharedMaterial = procTexDictionaryGet(key, z, own.renderer.sharedMaterial);
 			return;
 		}
 
@@ -1113,15 +1113,15 @@ public class TGLevel { //the Class TGLevel holds all the Levels. Levels can be H
 		var merged = new Texture2D(ownTex.width, ownTex.height);
 		merged.SetPixels(ownTex.GetPixels());
 		merged.Apply(false);
-		merged = generateTexture(own.renderer.sharedMaterial, tM, t, z, merged);
+		merged = generateTexture(own.renderer.sharedMaterial, neighbourMaterials, t, z, merged);
 		if(merged == null)
 			return; // the tile's material is a merged one already
 
 		var mat = new Material(own.renderer.sharedMaterial);
-		mat.name = count;
+		mat.name = key;
 		mat.mainTexture = merged;
 		z.poceduralTextures.Add(mat);
-		z.procTexDictionary.Add(count, mat);
+		z.procTexDictionary.Add(key, mat);
 		own.renderer.sharedMaterial = mat;
 	}
 
