@@ -1006,7 +1006,7 @@ public class InfiniTileGenerator : MonoBehaviour
     
         zxc = transform.InverseTransformPoint(ghostTilePos);
 
-        nPos = new Vector3((float)Mathf.RoundToInt(zxc.x / levels[activeLevel].tileSize) * levels[activeLevel].tileSize, ghostTilePos.y, (float)Mathf.RoundToInt(zxc.z / levels[activeLevel].tileSize) * levels[activeLevel].tileSize);
+        nPos = new Vector3(Mathf.RoundToInt(zxc.x / levels[activeLevel].tileSize) * levels[activeLevel].tileSize, ghostTilePos.y, Mathf.RoundToInt(zxc.z / levels[activeLevel].tileSize) * levels[activeLevel].tileSize);
 
         Vector3 ss = nPos;
         // The cube is drawn hanging down by half the level height, so its top sits at the cursor
